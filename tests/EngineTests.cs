@@ -1,4 +1,7 @@
 using System.Linq;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,5 +18,112 @@ public class SmallEffectTests
         Assert.Equal(Mathf.Sin(0.5f * 3.14f) + 0.8f, text.color.a, 3);
         s.Run(1.0f);
         Assert.Equal(Mathf.Sin(1.5f * 3.14f) + 0.8f, text.color.a, 3);
+    }
+}
+
+public class SmallScriptTests
+{
+    // job 17
+    [Fact]
+    public void GazingASecondAddsTheWordOnceThenPauses()
+    {
+        Play.Fresh();
+        Engine.NewScene(0);
+        var s = new Stage(0, Role.Master);
+        s.Canvas = s.Add("Canvas", null, typeof(Canvas));
+        s.Add("SEObject", s.Add("SoundObjects", null), typeof(AudioSource));
+        var panel = s.Add("WordPanel", s.Canvas, typeof(WordPanelController)).GetComponent<WordPanelController>();
+        panel.thisFirstWord = "Red";
+        panel.thisSecondWord = "Fox";
+        s.Set(panel, "gazeCircle", s.Add("GazeCircle", panel.gameObject, typeof(Image)).GetComponent<Image>());
+        s.Set(panel, "firstWordText", s.Add("First", panel.gameObject, typeof(TMP_Text)).GetComponent<TMP_Text>());
+        s.Set(panel, "secondWordText", s.Add("Second", panel.gameObject, typeof(TMP_Text)).GetComponent<TMP_Text>());
+        s.Get<Image>("GazeCircle").enabled = false;
+        Engine.StartScene();
+        PlayerNameManager.NameList.Clear();
+        s.Frame();
+        Assert.Equal("Red", s.Text("First").text);
+
+        panel.OnPointerEnter(new PointerEventData());
+        s.Run(0.5f);
+        Assert.True(s.Get<Image>("GazeCircle").enabled);
+        Assert.Empty(PlayerNameManager.NameList);
+        s.Run(0.55f);
+        Assert.Equal(new[] { "Red" }, PlayerNameManager.NameList);
+        Assert.Single(s.Get<AudioSource>("SEObject").Played);
+        s.Run(0.9f);
+        Assert.Single(PlayerNameManager.NameList);
+        s.Run(1.2f);
+        Assert.Equal(2, PlayerNameManager.NameList.Count);
+
+        panel.OnPointerExit(new PointerEventData());
+        Assert.False(s.Get<Image>("GazeCircle").enabled);
+        panel.Clicked();
+        Assert.Equal(2, PlayerNameManager.NameList.Count);
+        s.Run(1f);
+        panel.ConvertWord();
+        Assert.Equal(("Fox", "Red"), (s.Text("First").text, s.Text("Second").text));
+        panel.Clicked();
+        Assert.Equal("Fox", PlayerNameManager.NameList.Last());
+    }
+
+    // job 18
+    [Fact]
+    public void CtrlDShowsAndHidesTheDebugText()
+    {
+        var s = Play.MasterWithGuest();
+        var canvas = s.Get<Canvas>("DebugCanvas");
+        Input.Hold(KeyCode.LeftControl, true);
+        Input.Press(KeyCode.D);
+        s.Frame();
+        Assert.True(canvas.enabled);
+        Assert.StartsWith("Your Master? : True\nScratchFlag : False", s.Text("debugText").text);
+        Assert.Contains("PlayingBGM : waitingBGM", s.Text("debugText").text);
+        Input.Press(KeyCode.D);
+        s.Frame();
+        Input.Hold(KeyCode.LeftControl, false);
+        Assert.False(canvas.enabled);
+        Assert.Equal("", s.Text("debugText").text);
+        Input.Press(KeyCode.D);
+        s.Frame();
+        Assert.False(canvas.enabled);
+    }
+
+    // job 19
+    [Fact]
+    public void UnknownObjectsAreRemovedAndThePlayerIsSpawnedWithTheMainCamera()
+    {
+        Play.Fresh();
+        var s = Scenes.Battle(Role.Master);
+        new GameObject();
+        s.Frame();
+        s.Frame();
+        // RePaintItemCreater leaves one behind at Start; the next player to join clears it
+        Assert.Single(SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "New Game Object");
+        s.GuestJoins();
+        s.Frame();
+        Assert.DoesNotContain(SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "New Game Object");
+
+        var own = SceneManager.GetActiveScene().GetRootGameObjects().First(g => g.name == "PlayerCube(Clone)");
+        Assert.Same(Camera.main, own.GetComponent<PlayerOperation>().PlayerCamera);
+        Assert.Equal(new Vector3(0f, 0.25f, 0f), own.transform.position);
+    }
+
+    [Fact]
+    public void RandomSoundAndButtonResize()
+    {
+        var s = Play.Solo();
+        var player = s.Get<RandomSoundPlayer>("CheerSounds");
+        player.Played();
+        var played = s.Get<AudioSource>("CheerSounds").Played;
+        Assert.Single(played);
+        Assert.Contains(played[0], s.Get<AudioClip[]>("sounds"));
+
+        var panel = s.Add("PasswordPanel", s.Canvas, typeof(BtnResize));
+        var button = s.Add("PasswordBtn", panel, typeof(Button)).GetComponent<RectTransform>();
+        s.Set(panel.GetComponent<BtnResize>(), "passwordBtn_rect_arr", new[] { button });
+        button.localScale = new Vector3(1.2f, 1.2f, 1f);
+        panel.SetActive(false);
+        Assert.Equal(Vector3.one, button.localScale);
     }
 }

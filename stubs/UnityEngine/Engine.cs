@@ -295,11 +295,11 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var copy = CloneTree(source, null, map);
             copy.name = source.name + "(Clone)";
-            if (position is Vector3 p) copy.transform.position = p;
-            if (rotation is Quaternion q) copy.transform.rotation = q;
             Object Map(Object o) => o != null && map.TryGetValue(o, out var m) ? m : o;
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, Map);
+            if (position is Vector3 p) copy.transform.position = p;
+            if (rotation is Quaternion q) copy.transform.rotation = q;
             beforeAwake?.Invoke(copy);
             foreach (var g in Tree(copy))
                 foreach (var c in g.components.ToArray()) ComponentAdded(c);

@@ -173,8 +173,8 @@ public static class PhotonNetwork
     public static bool SetMasterClient(PhotonPlayer masterClientPlayer)
     {
         if (room == null || !players.Contains(masterClientPlayer)) return false;
-        masterClient = masterClientPlayer;
-        Engine.Broadcast("OnMasterClientSwitched", masterClientPlayer);
+        // a request to the server: the switch comes back with the next frame's network events
+        incoming.Add(() => PhotonServer.SwitchMaster(masterClientPlayer));
         return true;
     }
 

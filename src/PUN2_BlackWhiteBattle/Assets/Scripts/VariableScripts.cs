@@ -764,7 +764,7 @@ public class VariableScripts : MonoBehaviour
         reset = true;
         Retry_1P = true;
 
-        if( PhotonNetwork.connected )
+        if( PhotonNetwork.connected && !PhotonNetwork.isMasterClient )
         {
             m_photonView.RPC( "RPCFunc", PhotonTargets.MasterClient, PlayerStatus_2P );
         }

@@ -44,6 +44,11 @@ static class Play
     public static Stage MasterWithGuest()
     {
         Fresh();
+        return MasterWithGuestKeepingDevices();
+    }
+
+    public static Stage MasterWithGuestKeepingDevices()
+    {
         var s = Scenes.Battle(Role.Master);
         s.Frame();
         s.GuestJoins();

@@ -29,7 +29,29 @@ public class SoloTests
         Assert.Equal("Gaze Distance\n100[px]", s.Text("totalDistanceText").text);
         Assert.True(s.Get<GameObject>("titleBtn").activeSelf && s.Get<GameObject>("exitBtn").activeSelf);
         Assert.True(s.Get<GameObject>("winObject").activeSelf);
+        Assert.True(s.Get<GameObject>("reflectionObject").activeSelf);
         Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void StandByPlacesThePlayersThenTheScreenFades()
+    {
+        var s = Play.Solo();
+        var fade = s.Get<Image>("fadeImage");
+        s.Click("StandByOKBtn");
+        s.Frame();
+        Assert.False(s.Get<Canvas>("standByCanvas").enabled);
+        var cubes = Object.FindObjectsOfType<Solo_PlayerStatus>().OrderBy(c => c.PlayerID).ToArray();
+        Assert.Equal(new Vector3(6f, 0.25f, 0.489f), cubes[0].transform.position);
+        Assert.Equal(new Vector3(-6f, 0.25f, 0.489f), cubes[1].transform.position);
+        Assert.True(VariableScripts.PlayerSetPosition);
+        s.Run(1.5f);
+        Assert.InRange(fade.color.a, 0.4f, 0.6f);
+        Assert.False(s.Get<Canvas>("optionCanvas").enabled);
+        Assert.True(s.RunUntil(() => s.Get<Canvas>("optionCanvas").enabled, 1f));
+        Assert.True(fade.color.a >= 0.9f);   // faded in; now it fades out
+        s.Run(1.1f);
+        Assert.Equal(0f, fade.color.a);
     }
 
     [Fact]
@@ -64,8 +86,11 @@ public class SoloTests
         var s = Play.Solo();
         Play.ToStart(s);
         Play.ToResult(s, 42f, 31f);
+        s.Get<Slider>("SliderObject_1P").value = 0.4f;
         s.Click("retryBtn");
         s.Frame();
+        Assert.Equal(0f, s.Get<Slider>("SliderObject_1P").value);
+        Assert.False(s.Get<GameObject>("reflectionObject").activeSelf);
 
         Assert.Equal("60.0s", s.Text("GameTimeText").text);
         Assert.Equal("", s.Text("countdownText").text);

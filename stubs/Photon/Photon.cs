@@ -22,10 +22,7 @@ namespace ExitGames.Client.Photon
 
 namespace Photon
 {
-    public class MonoBehaviour : UnityEngine.MonoBehaviour
-    {
-        public PhotonView photonView => GetComponent<PhotonView>();
-    }
+    public class MonoBehaviour : UnityEngine.MonoBehaviour { }
 }
 
 [AttributeUsage(AttributeTargets.Method)]
@@ -39,14 +36,12 @@ public class PhotonPlayer
     public string NickName { get; set; }
     public PhotonPlayer(int id, string nickName) { ID = id; NickName = nickName; }
     public bool IsMasterClient => PhotonNetwork.masterClient == this;
-    public bool IsLocal => PhotonNetwork.player == this;
     public override string ToString() => $"#{ID} '{NickName}'";
 }
 
 public class Room
 {
     public ExitGames.Client.Photon.Hashtable CustomProperties { get; } = new ExitGames.Client.Photon.Hashtable();
-    public int PlayerCount => PhotonNetwork.playerList.Length;
 
     public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
     {
@@ -72,7 +67,6 @@ public class PhotonStream
         data = incoming?.ToList() ?? new List<object>();
     }
     public bool isWriting { get; }
-    public bool isReading => !isWriting;
     public int Count => data.Count;
     public void SendNext(object obj) => data.Add(obj);
     public object ReceiveNext() => next < data.Count ? data[next++] : throw new InvalidOperationException("PhotonStream: nothing more to read");
@@ -137,7 +131,6 @@ public static class PhotonNetwork
     public static PhotonPlayer masterClient { get; internal set; }
     public static string playerName { get => player.NickName; set => player.NickName = value; }
     public static PhotonPlayer[] playerList => players.ToArray();
-    public static PhotonPlayer[] otherPlayers => players.Where(p => p != player).ToArray();
     /// <summary>Offline, this client is its own master (as in PUN's offline mode).</summary>
     public static bool isMasterClient => !connected || (room != null && masterClient == player);
 

@@ -15,12 +15,10 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public bool mute;
         public bool isPlaying { get; private set; }
         /// <summary>Stand-in only: every clip this source played, in order.</summary>
         [NonSerialized] public List<AudioClip> Played = new List<AudioClip>();
         public void Play() { isPlaying = true; Played.Add(clip); }
-        public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip oneShot) => Played.Add(oneShot);
         internal override void Cloned(Func<Object, Object> map) => Played = new List<AudioClip>();
     }
@@ -48,7 +46,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material[] materials = new Material[0];
-        public Material material => materials[0];
         // each renderer has its own material instances, as Renderer.materials gives in Unity
         internal override void Cloned(Func<Object, Object> map) => materials = materials.Select(m => new Material(m)).ToArray();
     }
@@ -67,8 +64,7 @@ namespace UnityEngine
         public bool isKinematic;
     }
 
-    public class Collider : Component { }
-    public class CapsuleCollider : Collider
+    public class CapsuleCollider : Component
     {
         public float radius = 0.5f;
     }
@@ -77,12 +73,11 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public class Animator : Behaviour { }
 
-    public enum TextureFormat { RGBA32, ARGB32, RGB24 }
+    public enum TextureFormat { RGBA32 }
 
     public class Texture2D : Object
     {
@@ -106,9 +101,8 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, name = texture.name };
+            new Sprite { texture = texture, name = texture.name };
     }
 
     public static class Microphone

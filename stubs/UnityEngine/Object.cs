@@ -91,7 +91,6 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() =>
             GetComponents<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
 
@@ -108,7 +107,6 @@ namespace UnityEngine
         }
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
     }
 
     public class Component : Object
@@ -121,13 +119,11 @@ namespace UnityEngine
         public T GetComponent<T>() => attached.GetComponent<T>();
         public Component GetComponent(Type type) => attached.GetComponent(type);
         public T[] GetComponents<T>() => attached.GetComponents<T>();
-        public T GetComponentInChildren<T>() => attached.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => attached.GetComponentsInChildren<T>();
         public bool CompareTag(string t) => attached.tag == t;
         internal virtual void Cloned(Func<Object, Object> map) { }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parentValue;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -141,11 +137,7 @@ namespace UnityEngine
             get => parentValue == null ? localPosition : parentValue.position + localPosition;
             set => localPosition = parentValue == null ? value : value - parentValue.position;
         }
-        public Vector3 localEulerAngles { get => eulerAngles; set => eulerAngles = value; }
         public Transform parent { get => parentValue; set => SetParent(value); }
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
-        public Transform root => parentValue == null ? this : parentValue.root;
 
         public void SetParent(Transform newParent)
         {
@@ -165,14 +157,9 @@ namespace UnityEngine
             }
             return t;
         }
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
-    public class RectTransform : Transform
-    {
-        public Vector2 sizeDelta;
-        public Vector2 anchoredPosition;
-    }
+    public class RectTransform : Transform { }
 
     public class Behaviour : Component
     {
@@ -204,8 +191,6 @@ namespace UnityEngine
             }
             throw new MissingMethodException(GetType().Name, methodName);
         }
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -41,7 +41,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
     }
 
     public struct Vector3
@@ -67,8 +66,7 @@ namespace UnityEngine
     public struct Quaternion
     {
         public float x, y, z, w;
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+        public static Quaternion identity => new Quaternion { w = 1 };
     }
 
     public struct Rect
@@ -83,8 +81,6 @@ namespace UnityEngine
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static float Min(float a, float b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0f, 1f);
     }
 
@@ -103,7 +99,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None, B, D, F, G, Q, R, T, Escape, LeftControl, LeftShift, RightControl, RightShift, Space, Return }
+    public enum KeyCode { B, D, F, G, Q, R, T, Escape, LeftControl, LeftShift, RightControl, RightShift }
 
     public static class Input
     {
@@ -137,7 +133,6 @@ namespace UnityEngine
             Lines.Add(message?.ToString());
             if (Lines.Count > 500) Lines.RemoveRange(0, 250);
         }
-        public static void LogWarning(object message) => Log(message);
         public static void LogError(object message) { Errors.Add(message?.ToString()); Console.Error.WriteLine(message); }
         public static void LogException(Exception e) => LogError(e);
     }

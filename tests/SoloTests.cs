@@ -214,6 +214,23 @@ public class OptionTests
         Assert.Equal(0.5f, VariableScripts.BrushSize_1P);
     }
 
+    [Fact]
+    public void BattleBrushSizeLightsOnlyThatPlayersButton()
+    {
+        var s = Play.MasterWithGuest();
+        var images = s.Get<System.Collections.Generic.List<Image>>("btnImageList");
+        var first = new Color(VariableScripts.PlayerColor_1P_R, VariableScripts.PlayerColor_1P_G, VariableScripts.PlayerColor_1P_B);
+        var second = new Color(VariableScripts.PlayerColor_2P_R, VariableScripts.PlayerColor_2P_G, VariableScripts.PlayerColor_2P_B);
+        s.Get<Button[]>("brushSizeBtn_arr")[3].onClick.Invoke();
+        Assert.Equal(1.25f, VariableScripts.BrushSize_1P);
+        Assert.Equal(new[] { Color.white, Color.white, Color.white, first, Color.white }, images.Take(5).Select(i => i.color));
+        s.FromOther("RPC_BrushSize_2P_Change", 0.5f);
+        s.Frame();
+        Assert.Equal(new[] { second, Color.white, Color.white, Color.white, Color.white }, images.Skip(5).Select(i => i.color));
+        Assert.Equal(first, images[3].color);
+        Assert.Equal("x 0.5", s.Text("BrushSize_2P_txt").text);
+    }
+
     // job 15
     [Fact]
     public void OptionTimerPressesOkItselfAfter30Seconds()

@@ -50,8 +50,8 @@ namespace Example
                 if (mode == "traceline" && VariableScripts.GameStart && VariableScripts.GameTime <= 20f && !VariableScripts.PlayerGoal_1P)
                 {
                     Say("both players reach the goal");
-                    s.Cube(1).EndPosMove();
-                    s.Cube(2).EndPosMove();
+                    Stage.CubeOf(1).EndPosMove();
+                    Stage.CubeOf(2).EndPosMove();
                 }
                 screen.Show();
             });

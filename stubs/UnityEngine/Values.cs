@@ -125,14 +125,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Stand-in only: the last lines logged, and every exception or error logged, for the host to read.</summary>
-        public static readonly List<string> Lines = new List<string>();
+        /// <summary>Stand-in only: every exception or error logged, for the host to read (plain messages are not kept).</summary>
         public static readonly List<string> Errors = new List<string>();
-        public static void Log(object message)
-        {
-            Lines.Add(message?.ToString());
-            if (Lines.Count > 500) Lines.RemoveRange(0, 250);
-        }
+        public static void Log(object message) { }
         public static void LogError(object message) { Errors.Add(message?.ToString()); Console.Error.WriteLine(message); }
         public static void LogException(Exception e) => LogError(e);
     }

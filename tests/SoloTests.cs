@@ -77,6 +77,13 @@ public class SoloTests
         Assert.False(s.Get<GameObject>("drawObject").activeSelf);
         Assert.Equal("60.0s", s.Text("GameTimeText").text);
         Assert.Equal(0, VariableScripts.NowRoundNum);
+        // the round starts again: countdown, then a result and the buttons
+        Assert.True(s.RunUntil(() => s.Text("countdownText").text == "5", 20f));
+        Assert.True(s.RunUntil(() => VariableScripts.GameStart, 10f));
+        Assert.Equal("Start!", s.Text("countdownText").text);
+        Play.ToResult(s, 42f, 31f);
+        Assert.Equal("YOU WIN!", s.Text("countdownText").text);
+        Assert.True(s.Get<GameObject>("titleBtn").activeSelf && s.Get<GameObject>("exitBtn").activeSelf);
     }
 
     // job 2

@@ -516,6 +516,7 @@ public class Solo_TimeManager : MonoBehaviour
         countdownText.rectTransform.localPosition = COUNTDOWNPOS;
         textReflection.ReflectionEnabled(false);
         resultEffectManager.CloseResultObject();
+        GetComponent<VariableScripts>().NextRound();   //オフラインなのでRPCを使わずに共有の状態を次ラウンドへ
 
         foreach (Solo_PlayerStatus status in solo_PlayerStatus_list)
             {

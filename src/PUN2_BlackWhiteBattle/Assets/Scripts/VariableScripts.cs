@@ -1082,7 +1082,7 @@ public class VariableScripts : MonoBehaviour
     }
 
     [PunRPC]
-    private void NextRound( )
+    public void NextRound( )
     {
         MaxPlayerCompleted = true;
         GameStart = false;

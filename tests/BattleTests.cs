@@ -61,6 +61,12 @@ public class BattleTests
     [InlineData(Role.Gallery)]
     public void GuestAndGalleryReadTheColoursFromTheRoom(Role role)
     {
+        var wasabi = new Color(0.447f, 0.525f, 0.149f);
+        var written = MasterState(() =>
+        {
+            VariableScripts.BrushSize_1P = 1.25f;
+            (VariableScripts.PlayerColor_1P_R, VariableScripts.PlayerColor_1P_G, VariableScripts.PlayerColor_1P_B) = (wasabi.r, wasabi.g, wasabi.b);
+        });
         Play.Fresh();
         var s = role == Role.Guest ? Scenes.Battle(Role.Guest) : Scenes.Battle(Role.Gallery);
         s.Run(0.3f);
@@ -69,6 +75,11 @@ public class BattleTests
         Assert.Equal(Second, StoneColor(2));
         Assert.Equal(role == Role.Guest, s.Get<Canvas>("standByCanvas").enabled);
         Assert.Equal(role == Role.Gallery, s.Get<GameObject>("watchingText_obj").activeSelf);
+        // the 1P colour is shown before the master's first stream, and the 1P size it brings lights in that colour
+        Assert.Equal(wasabi, s.Get<Image[]>("playerColor_F")[0].color);
+        PhotonServer.ReceiveStream(s.View, s.Master, written);
+        s.Frame();
+        Assert.Equal(wasabi, s.Get<System.Collections.Generic.List<Image>>("btnImageList")[3].color);
     }
 
     [Fact]

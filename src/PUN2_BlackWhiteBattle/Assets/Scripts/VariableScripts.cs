@@ -450,6 +450,9 @@ public class VariableScripts : MonoBehaviour
                     PhotonNetwork.room.SetCustomProperties( roomProperties );
                 }
 
+                PlayerColor_1P_R = (float)roomProperties[PLAYER_INK_COLOR_R_1P];
+                PlayerColor_1P_G = (float)roomProperties[PLAYER_INK_COLOR_G_1P];
+                PlayerColor_1P_B = (float)roomProperties[PLAYER_INK_COLOR_B_1P];
                 PlayerColorName_1P = (string)roomProperties[PLAYER_INK_COLOR_NAME_1P];
             }
             if( PhotonNetwork.playerName == PLAYER_ATTRIBUTE_GALLERY )

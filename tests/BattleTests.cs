@@ -263,6 +263,40 @@ public class BattleTests
     }
 
     [Fact]
+    public void AWatchersResetIsNoRetry()
+    {
+        Play.Fresh();
+        var s = Scenes.Battle(Role.Gallery);
+        s.Frame();
+        var managerView = s.Scripts.GetComponents<PhotonView>().First(v => v.ObservedComponents.Contains(s.Script<MainBattleSceneManager>()));
+        PhotonServer.ReceiveStream(managerView, s.Master, true);   // the master retried: the watcher resets its screen
+        s.Frame();
+        Assert.True(VariableScripts.Retry_1P);
+        Assert.DoesNotContain(PhotonServer.Sent, r => r.Method == "RPCFunc");
+    }
+
+    [Fact]
+    public void AfterARetryTheGazeDistanceIsThatOfTheNewRound()
+    {
+        var s = Play.MasterWithGuest();
+        PlayMatch(s);
+        s.Click("retryBtn");
+        s.Run(1f);
+        s.FromOther("RPC_StandByOK_S_bool");
+        s.FromOther("RPCFunc", true);
+        Assert.True(s.RunUntil(() => VariableScripts.GameStart, 30f, () =>
+        {
+            if (!s.Get<Canvas>("optionCanvas").enabled || VariableScripts.PlayerSettingEnabled_1P) return;
+            s.Click("OKBtn");
+            s.FromOther("RPC_SetPlayer_StatesSecond", true);
+        }));
+        int step = 0;   // the master's gaze moves 10 px a frame for 10 frames
+        s.Run(1f, () => Input.mousePosition = new Vector3(10f * step++, 0f));
+        Assert.True(s.RunUntil(() => s.Text("totalDistanceText").text != "", 80f, () => Stage.Painted(42f, 31f)));
+        Assert.Equal("Gaze Distance\n90[px]", s.Text("totalDistanceText").text);
+    }
+
+    [Fact]
     public void NamesComeFromTheRoomCutToTenLetters()
     {
         var s = Play.MasterWithGuest();

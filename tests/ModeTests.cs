@@ -24,6 +24,20 @@ public class ModeTests
         VariableScripts.BlackCounter_2P = black2;
     }
 
+    /// <summary>What the master of Paint the Shape writes while the round is played, then when it has finished.</summary>
+    static (object[] playing, object[] finished) MasterStreams(System.Action set)
+    {
+        var s = Start(3);
+        VariableScripts.GameStart = true;
+        set();
+        s.Frame();
+        var playing = (object[])PhotonServer.Written[s.View].Clone();
+        VariableScripts.GameStart = false;
+        VariableScripts.GameFinish = true;
+        s.Frame();
+        return (playing, PhotonServer.Written[s.View]);
+    }
+
     // job 16
     [Fact]
     public void TraceLineEndsWhenBothReachTheGoal()
@@ -89,20 +103,10 @@ public class ModeTests
     [Fact]
     public void ResultIsToldToEachRole()
     {
-        var s = Start(3);
-        VariableScripts.GameStart = true;
-        VariableScripts.WhiteCounter_2P = 3000;
-        VariableScripts.MaxPixel = 10000;
-        s.Frame();
-        var playing = (object[])PhotonServer.Written[s.View].Clone();
-        VariableScripts.GameStart = false;
-        VariableScripts.GameFinish = true;
-        s.Frame();
-        var finished = PhotonServer.Written[s.View];
-
+        var (playing, finished) = MasterStreams(() => { VariableScripts.WhiteCounter_2P = 3000; VariableScripts.MaxPixel = 10000; });
         foreach (var role in new[] { Role.Guest, Role.Gallery })
         {
-            s = Start(3, role);
+            var s = Start(3, role);
             PhotonServer.ReceiveStream(s.View, s.Master, playing);
             s.Frame();
             PhotonServer.ReceiveStream(s.View, s.Master, finished);
@@ -110,6 +114,26 @@ public class ModeTests
             Assert.Equal(role == Role.Guest ? "YOU WIN!" : "<color=#FFFF00>Guest WIN!</color>", s.Text("countdownText").text);
             Assert.Equal(role == Role.Guest, s.Get<GameObject>("retryBtn").activeSelf);
         }
+    }
+
+    [Fact]
+    public void AfterTheGuestsRetryItsGazeDistanceIsThatOfTheNewRound()
+    {
+        var (playing, finished) = MasterStreams(() => VariableScripts.StandByOK_bool_1P = VariableScripts.StandByOK_bool_2P = true);
+        var s = Start(3, Role.Guest);
+        PhotonServer.ReceiveStream(s.View, s.Master, playing);
+        s.Run(1f);
+        PhotonServer.ReceiveStream(s.View, s.Master, finished);
+        Assert.True(s.RunUntil(() => s.Get<GameObject>("retryBtn").activeSelf, 10f));
+        s.Click("retryBtn");
+        Assert.Equal(new object[] { true }, Play.Sent("RPCFunc"));   // the guest's retry reaches the master
+        s.Frame();
+        PhotonServer.ReceiveStream(s.View, s.Master, playing);
+        int step = 0;   // the guest's gaze moves 10 px a frame for 10 frames
+        s.Run(1f, () => Input.mousePosition = new Vector3(10f * step++, 0f));
+        PhotonServer.ReceiveStream(s.View, s.Master, finished);
+        Assert.True(s.RunUntil(() => s.Text("totalDistanceText").text != "", 10f));
+        Assert.Equal("Gaze Distance\n90[px]", s.Text("totalDistanceText").text);
     }
 
     [Fact]

@@ -176,6 +176,7 @@ public class PlayerStatus : Photon.MonoBehaviour
         if (VariableScripts.GameStart)
         {
             GetGazePos();
+            calcGazeDistance_bool = false;  //このラウンドの終了時に計算する
         }
 
         if (VariableScripts.GameFinish && calcGazeDistance_bool == false && m_photonView.isMine)

@@ -767,7 +767,7 @@ public class VariableScripts : MonoBehaviour
         reset = true;
         Retry_1P = true;
 
-        if( PhotonNetwork.connected && !PhotonNetwork.isMasterClient )
+        if( PhotonNetwork.connected && !PhotonNetwork.isMasterClient && PhotonNetwork.playerName == PLAYER_ATTRIBUTE_PLAYER )
         {
             m_photonView.RPC( "RPCFunc", PhotonTargets.MasterClient, PlayerStatus_2P );
         }

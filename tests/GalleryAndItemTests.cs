@@ -171,6 +171,28 @@ public class VoiceTests
     }
 
     [Fact]
+    public void EachRolesVoiceButtonServesItsOwnPlayer()
+    {
+        Play.Fresh();
+        var s = Scenes.Battle(Role.Gallery);
+        s.Frame();
+        Assert.Equal(0, s.Script<VoiceChatBtn>().PlayerID);
+        s = Play.MasterWithGuest();
+        Assert.Equal(1, s.Script<VoiceChatBtn>().PlayerID);
+
+        Play.Fresh();
+        Microphone.devices = new[] { "Headset" };
+        s = Scenes.Battle(Role.Guest);
+        s.Frame();
+        Assert.Equal(2, s.Script<VoiceChatBtn>().PlayerID);
+        s.Click("voiceChatBtn_2P");
+        Assert.True(s.Script<VoiceChatManager>().VoiceChatStates_S());
+        s.Click("voiceChatBtn_2P");
+        Assert.False(s.Script<VoiceChatManager>().VoiceChatStates_S());
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void TheOthersVoiceLowersTheGameSound()
     {
         var s = Play.MasterWithGuest();

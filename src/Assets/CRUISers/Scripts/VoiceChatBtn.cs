@@ -156,11 +156,16 @@ public class VoiceChatBtn : MonoBehaviour
         {
             mineText_1P.text = "You";
             mineText_2P.text = "";
+            PlayerID = (int)GameScene.ScratchManager.PlayerKind.Player1P;
         }
         else
         {
             mineText_1P.text = "";
             mineText_2P.text = "You";
+            if (PhotonNetwork.playerName == VariableScripts.PLAYER_ATTRIBUTE_PLAYER)
+            {
+                PlayerID = (int)GameScene.ScratchManager.PlayerKind.Player2P;
+            }
         }
 
         GetVoiceObject();

@@ -312,6 +312,8 @@ public class BattleTests
     {
         var s = Play.MasterWithGuest();
         s.Click("titleBtn");
+        Assert.True(PhotonNetwork.inRoom);   // until the server answers the leave
+        s.Frame();
         Assert.False(PhotonNetwork.inRoom);
         Assert.Equal(0, SceneManager.LastLoadedIndex);
 
@@ -335,6 +337,9 @@ public class BattleTests
         s.Frame();
         Assert.Equal("-  -", s.Text("mineText_2P").text);
         Assert.True(PhotonNetwork.isMasterClient);
+        // the guest's cube and voice went with it
+        Assert.DoesNotContain(Object.FindObjectsOfType<PhotonView>(), v => v.owner == s.Guest);
+        Assert.Single(Object.FindObjectsOfType<PlayerStatus>());
     }
 
     // job 12 (and job 8: the master handed to the remaining player)
@@ -354,6 +359,7 @@ public class BattleTests
         Assert.Equal(PhotonTargets.All, PhotonServer.Sent.Last(r => r.Method == "ColorUserSelect_PunRPC").Target);
         // then the scene manager takes the room as lost and goes back to the title
         Assert.True(TitleManager.ForceExitFlag_bool);
+        s.Frame();
         Assert.Equal(0, SceneManager.LastLoadedIndex);
         VariableScripts.MyName = Scenes.PlayerName;
     }

@@ -136,6 +136,23 @@ public class ModeTests
         Assert.Equal("Gaze Distance\n90[px]", s.Text("totalDistanceText").text);
     }
 
+    [Theory]
+    [InlineData(1)]
+    [InlineData(3)]
+    public void AWatcherLeftAloneGoesToTheTitle(int scene)
+    {
+        Play.Fresh();
+        var s = scene == 1 ? Scenes.Battle(Role.Gallery) : Scenes.PaintShape(Role.Gallery);
+        s.Frame();
+        PhotonServer.RemoteLeave(s.Guest);
+        PhotonServer.RemoteLeave(s.Master);
+        Assert.True(TitleManager.ForceExitFlag_bool);
+        s.Run(0.2f);
+        Assert.Equal(0, SceneManager.LastLoadedIndex);
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.Empty(Debug.Errors);
+    }
+
     [Fact]
     public void PaintTheShapeFlashesWhenTheOtherCounterRises()
     {
@@ -185,6 +202,7 @@ public class ModeTests
 
         s = Start(3);
         s.Click("titleBtn");
+        s.Frame();
         Assert.Equal(0, SceneManager.LastLoadedIndex);
         Assert.False(PhotonNetwork.inRoom);
     }

@@ -148,9 +148,13 @@ public static class PhotonNetwork
     public static bool LeaveRoom(bool becomeInactive = true)
     {
         if (room == null) return false;
-        room = null;
-        players.RemoveAll(p => p != player);
-        Engine.Broadcast("OnLeftRoom");
+        // a request to the server: this client is in the room until the answer comes with the next frame's network events
+        incoming.Add(() =>
+        {
+            room = null;
+            players.RemoveAll(p => p != player);
+            Engine.Broadcast("OnLeftRoom");
+        });
         return true;
     }
 
@@ -251,10 +255,12 @@ public static class PhotonServer
         return p;
     }
 
-    /// <summary>A remote player leaves: OnPhotonPlayerDisconnected to every script (the master is not switched by this).</summary>
+    /// <summary>A remote player leaves: the objects it instantiated are removed, and OnPhotonPlayerDisconnected goes to every script (the master is not switched by this).</summary>
     public static void RemoteLeave(PhotonPlayer p)
     {
         PhotonNetwork.Players.Remove(p);
+        foreach (var root in Engine.Roots().Where(r => r.GetComponentsInChildren<PhotonView>().Any(v => v.creator == p)))
+            UnityEngine.Object.Destroy(root);
         Engine.Broadcast("OnPhotonPlayerDisconnected", p);
     }
 

@@ -28,25 +28,15 @@ public class SmallScriptTests
     public void GazingASecondAddsTheWordOnceThenPauses()
     {
         Play.Fresh();
-        Engine.NewScene(0);
-        var s = new Stage(0, Role.Master);
-        s.Canvas = s.Add("Canvas", null, typeof(Canvas));
-        s.Add("SEObject", s.Add("SoundObjects", null), typeof(AudioSource));
-        var panel = s.Add("WordPanel", s.Canvas, typeof(WordPanelController)).GetComponent<WordPanelController>();
-        panel.thisFirstWord = "Red";
-        panel.thisSecondWord = "Fox";
-        s.Set(panel, "gazeCircle", s.Add("GazeCircle", panel.gameObject, typeof(Image)).GetComponent<Image>());
-        s.Set(panel, "firstWordText", s.Add("First", panel.gameObject, typeof(TMP_Text)).GetComponent<TMP_Text>());
-        s.Set(panel, "secondWordText", s.Add("Second", panel.gameObject, typeof(TMP_Text)).GetComponent<TMP_Text>());
-        s.Get<Image>("GazeCircle").enabled = false;
-        Engine.StartScene();
+        var s = Scenes.Words();
+        var panel = s.Get<WordPanelController>("WordPanel_1");
         PlayerNameManager.NameList.Clear();
         s.Frame();
-        Assert.Equal("Red", s.Text("First").text);
+        Assert.Equal("Red", s.Text("FirstWord_1").text);
 
         panel.OnPointerEnter(new PointerEventData());
         s.Run(0.5f);
-        Assert.True(s.Get<Image>("GazeCircle").enabled);
+        Assert.True(s.Get<Image>("GazeCircle_1").enabled);
         Assert.Empty(PlayerNameManager.NameList);
         s.Run(0.55f);
         Assert.Equal(new[] { "Red" }, PlayerNameManager.NameList);
@@ -57,12 +47,12 @@ public class SmallScriptTests
         Assert.Equal(2, PlayerNameManager.NameList.Count);
 
         panel.OnPointerExit(new PointerEventData());
-        Assert.False(s.Get<Image>("GazeCircle").enabled);
+        Assert.False(s.Get<Image>("GazeCircle_1").enabled);
         panel.Clicked();
         Assert.Equal(2, PlayerNameManager.NameList.Count);
         s.Run(1f);
         panel.ConvertWord();
-        Assert.Equal(("Fox", "Red"), (s.Text("First").text, s.Text("Second").text));
+        Assert.Equal(("Fox", "Red"), (s.Text("FirstWord_1").text, s.Text("SecondWord_1").text));
         panel.Clicked();
         Assert.Equal("Fox", PlayerNameManager.NameList.Last());
     }
@@ -119,11 +109,10 @@ public class SmallScriptTests
         Assert.Single(played);
         Assert.Contains(played[0], s.Get<AudioClip[]>("sounds"));
 
-        var panel = s.Add("PasswordPanel", s.Canvas, typeof(BtnResize));
-        var button = s.Add("PasswordBtn", panel, typeof(Button)).GetComponent<RectTransform>();
-        s.Set(panel.GetComponent<BtnResize>(), "passwordBtn_rect_arr", new[] { button });
+        s = Scenes.Words();
+        var button = s.Get<RectTransform>("PasswordBtn_2");
         button.localScale = new Vector3(1.2f, 1.2f, 1f);
-        panel.SetActive(false);
+        s.Get<GameObject>("PasswordPanel").SetActive(false);
         Assert.Equal(Vector3.one, button.localScale);
     }
 }

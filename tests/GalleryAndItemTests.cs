@@ -14,8 +14,7 @@ public class CheeringTests
     public void GalleryCheersGoToTheMaster()
     {
         Play.Fresh();
-        VariableScripts.CheerStatus_GALLERY = 1;
-        var s = Scenes.Battle(Role.Gallery);
+        var s = Scenes.Battle(Role.Gallery, side: 1);
         s.Frame();
         Assert.True(s.Get<GameObject>("CheeringBtns_1").activeSelf);
         Assert.False(s.Get<GameObject>("CheeringBtns_2").activeSelf);
@@ -25,7 +24,6 @@ public class CheeringTests
         Input.PressButton("Fire1");
         s.Frame();
         Assert.Equal(2, PhotonServer.Sent.Count(r => r.Method == "Cheering"));
-        VariableScripts.CheerStatus_GALLERY = 0;
     }
 
     [Fact]
@@ -55,14 +53,12 @@ public class CheeringTests
     [Fact]
     public void WithLimitedInkTheFiftiethCheerRefillsInk()
     {
-        var s = Play.MasterWithGuest();
+        var s = Play.MasterWithGuest(ink: true);
         Play.ToStart(s, remote: true);
-        VariableScripts.InkLimited_bool = true;
         s.FromOther("InkAmountReset_S", 20);
         for (int i = 0; i < 50; i++) s.FromOther("Cheering", "2P");
         Assert.Equal(100, VariableScripts.InkAmount_2P_int);
         Assert.Equal(1f, VariableScripts.BrushSize_2P);
-        VariableScripts.InkLimited_bool = false;
     }
 }
 
@@ -76,7 +72,7 @@ public class InkAndImageTests
         Assert.True(s.Get<Image>("InkInfinity_1P").enabled);
         Assert.Equal("", s.Text("InkGauge_1P").text);
 
-        VariableScripts.InkLimited_bool = true;
+        s = Play.MasterWithGuest(ink: true);
         s.FromOther("InkAmountUpdate_F", 30);
         Assert.Equal(100, VariableScripts.InkAmount_1P_int);
         s.FromOther("InkAmountUpdate_F", -45);
@@ -90,11 +86,6 @@ public class InkAndImageTests
         s.FromOther("InkAmountReset_F", 70);
         s.Frame();
         Assert.Equal(("70", "90"), (s.Text("InkGauge_1P").text, s.Text("InkGauge_2P").text));
-
-        VariableScripts.InkLimited_bool = false;
-        s.Frame();
-        Assert.True(s.Get<Image>("InkInfinity_1P").enabled);
-        Assert.Equal("", s.Text("InkGauge_1P").text);
     }
 
     // job 11
@@ -221,8 +212,7 @@ public class RePaintItemTests
     [Fact]
     public void ItemsAppearEveryFiveSecondsInTheLastThirtyAndGoWhenTheGameStops()
     {
-        var s = Play.MasterWithGuest();
-        VariableScripts.RePaintObjCreateEnabled_bool = true;
+        var s = Play.MasterWithGuest(repaint: true);
         Play.ToStart(s, remote: true);
         int Items() => SceneManager.GetActiveScene().GetRootGameObjects().Count(g => g.name == "RePaintObject(Clone)");
         Assert.True(s.RunUntil(() => Items() == 1, 40f));

@@ -41,15 +41,15 @@ static class Play
         Assert.True(s.RunUntil(() => s.Get<GameObject>("retryBtn").activeSelf, seconds, () => Stage.Painted(first, second)));
 
     /// <summary>The master's battle with the guest in the room.</summary>
-    public static Stage MasterWithGuest()
+    public static Stage MasterWithGuest(bool ink = false, bool repaint = false)
     {
         Fresh();
-        return MasterWithGuestKeepingDevices();
+        return MasterWithGuestKeepingDevices(ink, repaint);
     }
 
-    public static Stage MasterWithGuestKeepingDevices()
+    public static Stage MasterWithGuestKeepingDevices(bool ink = false, bool repaint = false)
     {
-        var s = Scenes.Battle(Role.Master);
+        var s = Scenes.Battle(Role.Master, ink, repaint);
         s.Frame();
         s.GuestJoins();
         s.Frame();

@@ -184,12 +184,11 @@ public class OptionTests
     {
         var s = Play.Solo();
         Assert.Null(GameObject.Find("HealingEffect_1P"));
-        Play.Fresh();
-        VariableScripts.InkLimited_bool = true;
+        s.Click("inkLimitedBtn_Image");   // the option stays for the scene loaded again (key R)
         s = Scenes.Solo();
         s.Frame();
         Assert.NotNull(GameObject.Find("HealingEffect_1P"));
-        VariableScripts.InkLimited_bool = false;
+        Play.Fresh();
     }
 
     // job 4

@@ -84,6 +84,7 @@ public class SoloTests
         Play.ToResult(s, 42f, 31f);
         Assert.Equal("YOU WIN!", s.Text("countdownText").text);
         Assert.True(s.Get<GameObject>("titleBtn").activeSelf && s.Get<GameObject>("exitBtn").activeSelf);
+        Assert.Empty(Debug.Errors);
     }
 
     // job 2

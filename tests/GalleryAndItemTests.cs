@@ -184,6 +184,28 @@ public class VoiceTests
     }
 
     [Fact]
+    public void VoiceObjectsMadeAfterTheSceneStartedAreTaken()
+    {
+        foreach (var role in new[] { Role.Master, Role.Guest })
+        {
+            Play.Fresh();
+            Microphone.devices = new[] { "Headset" };
+            var s = Scenes.Battle(role, voice: false);
+            s.Frame();
+            var manager = s.Script<VoiceChatManager>();
+            var button = role == Role.Master ? "voiceChatBtn_1P" : "voiceChatBtn_2P";
+            System.Func<bool> ownVoice = role == Role.Master ? manager.VoiceChatStates_F : manager.VoiceChatStates_S;
+            s.Click(button);   // no voice object yet: nothing to switch
+            PhotonNetwork.Instantiate("VoiceObject", Vector3.zero, Quaternion.identity, 0);
+            s.Frame();
+            Assert.True(ownVoice());
+            s.Click(button);
+            Assert.False(ownVoice());
+            Assert.Empty(Debug.Errors);
+        }
+    }
+
+    [Fact]
     public void TheOthersVoiceLowersTheGameSound()
     {
         var s = Play.MasterWithGuest();

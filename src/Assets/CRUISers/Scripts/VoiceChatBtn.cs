@@ -290,6 +290,7 @@ public class VoiceChatBtn : MonoBehaviour
             switch (PlayerID)
             {
                 case (int)GameScene.ScratchManager.PlayerKind.Player1P:
+                    if (voiceChatObject_1P == null) break;  //ボイスチャットオブジェクトがまだ見つかっていない
                     VoiceChatInfomation VCInfo_F = voiceChatObject_1P.
                         GetComponent<VoiceChatInfomation>();
                      voiceChat1P_bool = !VCInfo_F.SendVoiceEnabled_First();
@@ -303,6 +304,7 @@ public class VoiceChatBtn : MonoBehaviour
                     }
                     break;
                 case (int)GameScene.ScratchManager.PlayerKind.Player2P:
+                    if (voiceChatObject_2P == null) break;  //ボイスチャットオブジェクトがまだ見つかっていない
                     VoiceChatInfomation VCInfo_S2 = voiceChatObject_2P.
                         GetComponent<VoiceChatInfomation>();
                     voiceChat2P_bool = !VCInfo_S2.SendVoiceEnabled_Second();

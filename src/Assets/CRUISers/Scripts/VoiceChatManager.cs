@@ -46,7 +46,7 @@ public class VoiceChatManager : MonoBehaviour
     private void Update()
     {
         //2プレイヤーのだったら取得
-        if (count < 2 && count != voiceChatObjectList.Length)
+        if (count < 2 && count != GameObject.FindGameObjectsWithTag("VoiceObject").Length)
         {
             voiceChatObjectList = GameObject.FindGameObjectsWithTag("VoiceObject");
             count = voiceChatObjectList.Length;

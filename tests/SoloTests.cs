@@ -236,6 +236,12 @@ public class OptionTests
         Assert.Equal(new[] { second, Color.white, Color.white, Color.white, Color.white }, images.Skip(5).Select(i => i.color));
         Assert.Equal(first, images[3].color);
         Assert.Equal("x 0.5", s.Text("BrushSize_2P_txt").text);
+        // a colour change lights each player's size in its own row again
+        s.Get<Button[]>("brushSizeBtn_arr")[2].onClick.Invoke();
+        s.FromOther("ColorUserSelect_PunRPC");
+        s.Run(1f);
+        Assert.Equal(new[] { Color.white, Color.white, first, Color.white, Color.white }, images.Take(5).Select(i => i.color));
+        Assert.Equal(second, images[5].color);
     }
 
     // job 15

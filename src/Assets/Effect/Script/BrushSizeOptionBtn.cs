@@ -234,7 +234,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_S);
 
-					BtnImageChange(BrushSize_2P, PhotonNetwork.isMasterClient);
+					BtnImageChange(BrushSize_2P, false);
 
 					break;
 
@@ -242,7 +242,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_M);
 
-					BtnImageChange(BRUSHSIZE_M, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_M, false);
 
 					break;
 
@@ -250,7 +250,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_L);
 
-					BtnImageChange(BRUSHSIZE_L, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_L, false);
 
 					break;
 
@@ -258,7 +258,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_2L);
 
-					BtnImageChange(BRUSHSIZE_2L, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_2L, false);
 
 					break;
 			
@@ -266,10 +266,13 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_3L);
 
-					BtnImageChange(BRUSHSIZE_3L, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_3L, false);
 
 					break;
 			}
+
+			//2Pの更新で白に戻った1Pのボタンに色を付け直す
+			BtnImageChange(VariableScripts.BrushSize_1P, true);
 			
 			update = true;
 		}
@@ -830,7 +833,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BrushSize_2P, PhotonNetwork.isMasterClient);
+				BtnImageChange(BrushSize_2P, false);
 
 				break;
 
@@ -838,7 +841,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_M);
 
-				BtnImageChange(BRUSHSIZE_M, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_M, false);
 
 				break;
 
@@ -846,7 +849,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_L);
 
-				BtnImageChange(BRUSHSIZE_L, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_L, false);
 
 				break;
 
@@ -854,7 +857,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_2L);
 
-				BtnImageChange(BRUSHSIZE_2L, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_2L, false);
 
 				break;
 		
@@ -862,9 +865,12 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_3L);
 
-				BtnImageChange(BRUSHSIZE_3L, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_3L, false);
 
 				break;
 		}
+
+		//2Pの更新で白に戻った1Pのボタンに色を付け直す
+		BtnImageChange(VariableScripts.BrushSize_1P, true);
 	}
 }

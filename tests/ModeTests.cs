@@ -200,10 +200,24 @@ public class ModeTests
         s.Frame();
         Assert.True(PhotonNetwork.isMasterClient);
 
+        // a watcher leaves the room's names to the player who stays: it sends the room nothing
+        s = Start(3, Role.Gallery);
+        var echoes = s.Scripts.AddComponent<RoomEchoes>();
+        PhotonServer.RemoteLeave(s.Master);
+        s.Frame();
+        Assert.Equal(0, echoes.Count);
+
         s = Start(3);
         s.Click("titleBtn");
         s.Frame();
         Assert.Equal(0, SceneManager.LastLoadedIndex);
         Assert.False(PhotonNetwork.inRoom);
+    }
+
+    /// <summary>Counts the room-property changes the server echoes to this client, its own requests among them.</summary>
+    class RoomEchoes : MonoBehaviour
+    {
+        public int Count;
+        void OnPhotonCustomRoomPropertiesChanged(ExitGames.Client.Photon.Hashtable changed) => Count++;
     }
 }

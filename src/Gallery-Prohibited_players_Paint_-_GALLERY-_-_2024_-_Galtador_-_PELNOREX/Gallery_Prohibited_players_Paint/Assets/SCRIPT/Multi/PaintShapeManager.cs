@@ -410,7 +410,7 @@ public class PaintShapeManager : MonoBehaviour
             {//2Pが出ていった場合は、誰も参加していない枠を表示する
                 Debug.Log("1P継続");
                 players[VariableScripts.KEY_PLAYERNAME_2P] = "";
-                PhotonNetwork.room.SetCustomProperties(players); //ルーム情報を更新
+                if (isMaster) PhotonNetwork.room.SetCustomProperties(players); //ルーム情報を更新(残った1Pのみ)
             }
 
             BGM.clip = waitingBGM; //待機中のBGMをAudioSourceに格納

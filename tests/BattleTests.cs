@@ -35,7 +35,6 @@ public class BattleTests
         return PhotonServer.Written[s.View];
     }
 
-    // job 5
     [Fact]
     public void MasterPicksAColourPairAndEveryDisplayTakesIt()
     {
@@ -95,7 +94,6 @@ public class BattleTests
         Play.Fresh();
     }
 
-    // job 6
     [Fact]
     public void MasterPlaysBestOfThree()
     {
@@ -134,7 +132,6 @@ public class BattleTests
         Assert.True(s.Get<GameObject>("loseObject").activeSelf);
     }
 
-    // job 7
     [Fact]
     public void GuestSendsItsChoicesToTheMaster()
     {
@@ -240,7 +237,6 @@ public class BattleTests
         Assert.Equal(Color.yellow, s.Get<Image[]>("winLump_2P_arr")[0].color);
     }
 
-    // job 8
     [Fact]
     public void RetryLampsTakeThePlayersColours()
     {
@@ -342,7 +338,6 @@ public class BattleTests
         Assert.Single(Object.FindObjectsOfType<PlayerStatus>());
     }
 
-    // job 12 (and job 8: the master handed to the remaining player)
     [Fact]
     public void WhenTheMasterLeavesTheGuestBecomesMasterAndRewritesTheRoom()
     {

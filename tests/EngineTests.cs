@@ -23,7 +23,6 @@ public class SmallEffectTests
 
 public class SmallScriptTests
 {
-    // job 17
     [Fact]
     public void GazingASecondAddsTheWordOnceThenPauses()
     {
@@ -57,7 +56,6 @@ public class SmallScriptTests
         Assert.Equal("Fox", PlayerNameManager.NameList.Last());
     }
 
-    // job 18
     [Fact]
     public void CtrlDShowsAndHidesTheDebugText()
     {
@@ -79,7 +77,6 @@ public class SmallScriptTests
         Assert.False(canvas.enabled);
     }
 
-    // job 19
     [Fact]
     public void UnknownObjectsAreRemovedAndThePlayerIsSpawnedWithTheMainCamera()
     {

@@ -9,7 +9,6 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class CheeringTests
 {
-    // job 9
     [Fact]
     public void GalleryCheersGoToTheMaster()
     {
@@ -64,7 +63,6 @@ public class CheeringTests
 
 public class InkAndImageTests
 {
-    // job 10
     [Fact]
     public void InkStaysInRangeAndTheGaugeShowsIt()
     {
@@ -88,7 +86,6 @@ public class InkAndImageTests
         Assert.Equal(("70", "90"), (s.Text("InkGauge_1P").text, s.Text("InkGauge_2P").text));
     }
 
-    // job 11
     [Fact]
     public void OwnImageTravelsAsBytesAndComesBackAsTheSameSprite()
     {
@@ -134,7 +131,6 @@ public class InkAndImageTests
 
 public class VoiceTests
 {
-    // job 13
     [Fact]
     public void VoiceButtonTogglesTheOwnVoice()
     {
@@ -230,7 +226,6 @@ public class VoiceTests
 
 public class RePaintItemTests
 {
-    // job 14
     [Fact]
     public void ItemsAppearEveryFiveSecondsInTheLastThirtyAndGoWhenTheGameStops()
     {

@@ -38,7 +38,6 @@ public class ModeTests
         return (playing, PhotonServer.Written[s.View]);
     }
 
-    // job 16
     [Fact]
     public void TraceLineEndsWhenBothReachTheGoal()
     {

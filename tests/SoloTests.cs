@@ -7,7 +7,6 @@ using Xunit;
 
 public class SoloTests
 {
-    // job 1
     [Fact]
     public void SoloRoundEndsWithTheResultOfThePaintedAmounts()
     {
@@ -87,7 +86,6 @@ public class SoloTests
         Assert.Empty(Debug.Errors);
     }
 
-    // job 2
     [Fact]
     public void RetryStartsANewRound()
     {
@@ -147,7 +145,6 @@ public class OptionTests
 {
     static readonly Color On = Color.white, Off = Color.gray;
 
-    // job 3
     [Fact]
     public void GameOptionButtonsToggleAndColour()
     {
@@ -192,7 +189,6 @@ public class OptionTests
         Play.Fresh();
     }
 
-    // job 4
     [Fact]
     public void SoloBrushSizeGoesToThePlayerOrTheCpu()
     {
@@ -244,7 +240,6 @@ public class OptionTests
         Assert.Equal(second, images[5].color);
     }
 
-    // job 15
     [Fact]
     public void OptionTimerPressesOkItselfAfter30Seconds()
     {

@@ -33,7 +33,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 	private const int BTNNUM = 3;
 
-	private const float BrushSize_2P = 0.50f;
+	private const float BRUSHSIZE_S = 0.50f;
 
 	private const float BRUSHSIZE_M = 0.75f;
 
@@ -90,11 +90,11 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 		switch(VariableScripts.BrushSize_1P)
 		{
-			case BrushSize_2P:
+			case BRUSHSIZE_S:
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BrushSize_2P, isMaster);
+				BtnImageChange(BRUSHSIZE_S, isMaster);
 
 				break;
 
@@ -133,11 +133,11 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 		switch(VariableScripts.BrushSize_2P)
 		{
-			case BrushSize_2P:
+			case BRUSHSIZE_S:
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BrushSize_2P, !isMaster);
+				BtnImageChange(BRUSHSIZE_S, !isMaster);
 
 				break;
 
@@ -187,11 +187,11 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 			switch(VariableScripts.BrushSize_1P)
 			{
-				case BrushSize_2P:
+				case BRUSHSIZE_S:
 
 					BtnImageChange(BrushSizeImage_S);
 
-					BtnImageChange(BrushSize_2P, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_S, PhotonNetwork.isMasterClient);
 
 					break;
 
@@ -230,11 +230,11 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 			switch(VariableScripts.BrushSize_2P)
 			{
-				case BrushSize_2P:
+				case BRUSHSIZE_S:
 
 					BtnImageChange(BrushSizeImage_S);
 
-					BtnImageChange(BrushSize_2P, false);
+					BtnImageChange(BRUSHSIZE_S, false);
 
 					break;
 
@@ -443,7 +443,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 	{
 		switch(brushSize)
 		{
-			case BrushSize_2P:
+			case BRUSHSIZE_S:
 
 				if(isMasterClient)
 				{
@@ -602,7 +602,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 		{
 			switch(VariableScripts.BrushSize_1P)
 			{
-				case BrushSize_2P:
+				case BRUSHSIZE_S:
 
 					btnImageList[0].color = color_F;
 
@@ -686,7 +686,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 			//サーバーのみ通る場所　初期化など
 			switch(VariableScripts.BrushSize_1P)
 			{
-				case BrushSize_2P:
+				case BRUSHSIZE_S:
 
 					btnImageList[0].color = color_F;
 
@@ -786,11 +786,11 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 		switch(VariableScripts.BrushSize_1P)
 		{
-			case BrushSize_2P:
+			case BRUSHSIZE_S:
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BrushSize_2P, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_S, PhotonNetwork.isMasterClient);
 
 				break;
 
@@ -829,11 +829,11 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 		switch(VariableScripts.BrushSize_2P)
 		{
-			case BrushSize_2P:
+			case BRUSHSIZE_S:
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BrushSize_2P, false);
+				BtnImageChange(BRUSHSIZE_S, false);
 
 				break;
 

@@ -29,7 +29,7 @@ public class Solo_BrushSizeOptionBtn : MonoBehaviour
 
     private const int BTNNUM = 3;
 
-    private const float BrushSize_2P = 0.5f;
+    private const float BRUSHSIZE_S = 0.5f;
     private const float BRUSHSIZE_M = 0.75f;
     private const float BRUSHSIZE_L = 1f;
     private const float BRUSHSIZE_2L = 1.25f;
@@ -44,20 +44,20 @@ public class Solo_BrushSizeOptionBtn : MonoBehaviour
 
         switch (VariableScripts.BrushSize_1P)
         {
-            case 0.5f: BtnImageChange(0.5f, true); break;
-            case 0.75f: BtnImageChange(BRUSHSIZE_M, true); break;
-            case 1f: BtnImageChange(1f, true); break;
-            case 1.25f: BtnImageChange(BRUSHSIZE_2L, true); break;
-            case 1.5f: BtnImageChange(BRUSHSIZE_3L, true); break;
+            case BRUSHSIZE_S: BtnImageChange(BRUSHSIZE_S, true); break;
+            case BRUSHSIZE_M: BtnImageChange(BRUSHSIZE_M, true); break;
+            case BRUSHSIZE_L: BtnImageChange(BRUSHSIZE_L, true); break;
+            case BRUSHSIZE_2L: BtnImageChange(BRUSHSIZE_2L, true); break;
+            case BRUSHSIZE_3L: BtnImageChange(BRUSHSIZE_3L, true); break;
         }
 
         switch (VariableScripts.BrushSize_2P)
         {
-            case 0.5f: BtnImageChange(0.5f, false); break;
-            case 0.75f: BtnImageChange(BRUSHSIZE_M, false); break;
-            case 1f: BtnImageChange(1f, false); break;
-            case 1.25f: BtnImageChange(BRUSHSIZE_2L, false); break;
-            case 1.5f: BtnImageChange(BRUSHSIZE_3L, false); break;
+            case BRUSHSIZE_S: BtnImageChange(BRUSHSIZE_S, false); break;
+            case BRUSHSIZE_M: BtnImageChange(BRUSHSIZE_M, false); break;
+            case BRUSHSIZE_L: BtnImageChange(BRUSHSIZE_L, false); break;
+            case BRUSHSIZE_2L: BtnImageChange(BRUSHSIZE_2L, false); break;
+            case BRUSHSIZE_3L: BtnImageChange(BRUSHSIZE_3L, false); break;
         }
 
         remember_BrushSize_1P = VariableScripts.BrushSize_1P;
@@ -85,7 +85,7 @@ public class Solo_BrushSizeOptionBtn : MonoBehaviour
 
         switch (brushSize)
         {
-            case 0.5f:
+            case BRUSHSIZE_S:
                 if (imPlayer)
                 {
                     btnImageList[0].color = color_F; btnImageList[1].color = offColor; btnImageList[2].color = offColor; btnImageList[3].color = offColor; btnImageList[4].color = offColor;
@@ -96,7 +96,7 @@ public class Solo_BrushSizeOptionBtn : MonoBehaviour
                 };
                 break;
 
-            case 0.75f:
+            case BRUSHSIZE_M:
                 if (imPlayer)
                 {
                   btnImageList[0].color = offColor; btnImageList[1].color = color_F; btnImageList[2].color = offColor; btnImageList[3].color = offColor; btnImageList[4].color = offColor;
@@ -107,7 +107,7 @@ public class Solo_BrushSizeOptionBtn : MonoBehaviour
                 };
                 break;
 
-            case 1f:
+            case BRUSHSIZE_L:
                 if (imPlayer)
                 {
                     btnImageList[0].color = offColor; btnImageList[1].color = offColor; btnImageList[2].color = color_F; btnImageList[3].color = offColor; btnImageList[4].color = offColor;
@@ -118,7 +118,7 @@ public class Solo_BrushSizeOptionBtn : MonoBehaviour
                 };
                 break;
 
-            case 1.25f:
+            case BRUSHSIZE_2L:
                 if (imPlayer)
                 {
                     btnImageList[0].color = offColor; btnImageList[1].color = offColor; btnImageList[2].color = offColor; btnImageList[3].color = color_F; btnImageList[4].color = offColor;
@@ -129,7 +129,7 @@ public class Solo_BrushSizeOptionBtn : MonoBehaviour
                 };
                 break;
 
-            case 1.5f:
+            case BRUSHSIZE_3L:
                 if (imPlayer)
                 {
                     btnImageList[0].color = offColor; btnImageList[1].color = offColor; btnImageList[2].color = offColor; btnImageList[3].color = offColor; btnImageList[4].color = color_F;

@@ -155,12 +155,12 @@ public class TimeManager_NotPaintTheAreaMode : MonoBehaviour
             switch (num)
             {
                 case 2:
-                    float countFlag = VariableScripts.BlackPixelCount * debuff;
-                    ram = (float)(VariableScripts.BlackCounter_1P - VariableScripts.WhiteCounter_1P) / countFlag;
+                    float blackPixelCount = VariableScripts.BlackPixelCount * debuff;
+                    ram = (VariableScripts.BlackCounter_1P - VariableScripts.WhiteCounter_1P) / blackPixelCount;
                     break;
                 case 3:
-                    float maxPixel = ((float)VariableScripts.MaxPixel) / 2.0f;
-                    ram = 1 * (float)(VariableScripts.WhiteCounter_1P - VariableScripts.OtherCounter_1P) / maxPixel;
+                    float maxPixel = VariableScripts.MaxPixel / 2.0f;
+                    ram = (VariableScripts.WhiteCounter_1P - VariableScripts.OtherCounter_1P) / maxPixel;
                     Debug.Log("WhiteCount : " + VariableScripts.WhiteCounter_1P);
                     break;
             }
@@ -211,12 +211,12 @@ public class TimeManager_NotPaintTheAreaMode : MonoBehaviour
             switch (num)
             {
                 case 2:
-                    float num2 = VariableScripts.BlackPixelCount * debuff;
-                    ram = (float)(VariableScripts.BlackCounter_2P - VariableScripts.WhiteCounter_2P) / num2;
+                    float blackPixelCount = VariableScripts.BlackPixelCount * debuff;
+                    ram = (VariableScripts.BlackCounter_2P - VariableScripts.WhiteCounter_2P) / blackPixelCount;
                     break;
                 case 3:
-                    float num3 = (float)(VariableScripts.MaxPixel) * 0.5f;
-                    ram = 1 * (float)(VariableScripts.WhiteCounter_2P - VariableScripts.OtherCounter_2P) / num3;
+                    float maxPixel = VariableScripts.MaxPixel / 2.0f;
+                    ram = (VariableScripts.WhiteCounter_2P - VariableScripts.OtherCounter_2P) / maxPixel;
                     Debug.Log("f : " + ram);
                     Debug.Log("WS : " + VariableScripts.WhiteCounter_2P);
                     Debug.Log("OS : " + VariableScripts.OtherCounter_2P);
@@ -323,7 +323,7 @@ public class TimeManager_NotPaintTheAreaMode : MonoBehaviour
     private void CountDown()
     {
         VariableScripts.CountDownTime -= Time.deltaTime;
-        if (VariableScripts.CountDownTime >= (5.0f+1.0f))
+        if (VariableScripts.CountDownTime >= 6.0f)
         {
             VariableScripts.ResetStage = true;
 
@@ -332,7 +332,7 @@ public class TimeManager_NotPaintTheAreaMode : MonoBehaviour
             traceLineText.text = modeText;
             countdownText.rectTransform.localPosition = COUNTDOWNPOS;
         }
-        else if (VariableScripts.CountDownTime > 0.5f && VariableScripts.CountDownTime <= (5.0f+0.5f))
+        else if (VariableScripts.CountDownTime > 0.5f && VariableScripts.CountDownTime <= 5.5f)
         {
             countdownText.text = VariableScripts.CountDownTime.ToString("N0");
             if (countDownTextFlag != countdownText.text)

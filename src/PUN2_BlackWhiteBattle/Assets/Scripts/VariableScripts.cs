@@ -268,8 +268,8 @@ public class VariableScripts : MonoBehaviour
         PlayerColor_2P_B = 0;
         BlackPixelCount = 1;
         StageNum = 0;
-        InkAmount_1P_int = 100;
-        InkAmount_2P_int = 100;
+        InkAmount_1P_int = MAXCAPACITY;
+        InkAmount_2P_int = MAXCAPACITY;
         BattleCounter_int = 0;
         WinNum_1P_int = 0;
         WinNum_2P_int = 0;
@@ -538,11 +538,11 @@ public class VariableScripts : MonoBehaviour
         {
             m_photonView.RefreshRpcMonoBehaviourCache();
 
-            StartCoroutine( test() );
+            StartCoroutine( DelayedPlayerImageChange() );
         }
     }
 
-    private IEnumerator test( )
+    private IEnumerator DelayedPlayerImageChange( )
     {
         yield return new WaitForEndOfFrame();
         m_photonView.RefreshRpcMonoBehaviourCache();
@@ -595,14 +595,14 @@ public class VariableScripts : MonoBehaviour
         if( CheeringCounter[0] != localCheeringCounter[0] )
         {
             localCheeringCounter[0] = CheeringCounter[0];
-            var clone = Instantiate( cheeringPerticle[0], cheerPos[0], cheeringPerticle[0].transform.rotation );
+            Instantiate( cheeringPerticle[0], cheerPos[0], cheeringPerticle[0].transform.rotation );
             randomSoundPlayer.Played();
         }
 
         if( CheeringCounter[1] != localCheeringCounter[1] )
         {
             localCheeringCounter[1] = CheeringCounter[1];
-            var clone = Instantiate( cheeringPerticle[1], cheerPos[1], cheeringPerticle[1].transform.rotation );
+            Instantiate( cheeringPerticle[1], cheerPos[1], cheeringPerticle[1].transform.rotation );
             randomSoundPlayer.Played();
         }
     }
@@ -814,8 +814,8 @@ public class VariableScripts : MonoBehaviour
         PlayerGoal_2P = false;
         RePaint_1P_bool = false;
         RePaint_2P_bool = false;
-        InkAmount_1P_int = 100;
-        InkAmount_2P_int = 100;
+        InkAmount_1P_int = MAXCAPACITY;
+        InkAmount_2P_int = MAXCAPACITY;
         GameTime = GAMETIME;
         CountDownTime = COUNTDOWNTIME;
         Value_1P = 0;
@@ -928,8 +928,8 @@ public class VariableScripts : MonoBehaviour
             Retry_2P = false;
             Value_1P = 0;
             Value_2P = 0;
-            InkAmount_1P_int = 100;
-            InkAmount_2P_int = 100;
+            InkAmount_1P_int = MAXCAPACITY;
+            InkAmount_2P_int = MAXCAPACITY;
             BrushSize_1P = BrushSize_2P;
             BrushSize_2P = 1f;
             BattleCounter_int = 0;
@@ -1032,7 +1032,7 @@ public class VariableScripts : MonoBehaviour
 
         if( InkAmount_1P_int >= MAXCAPACITY )
         {
-            InkAmount_1P_int = 100;
+            InkAmount_1P_int = MAXCAPACITY;
         }
         else if( InkAmount_1P_int <= 0 )
         {
@@ -1053,7 +1053,7 @@ public class VariableScripts : MonoBehaviour
 
         if( InkAmount_2P_int >= MAXCAPACITY )
         {
-            InkAmount_2P_int = 100;
+            InkAmount_2P_int = MAXCAPACITY;
         }
         else if( InkAmount_2P_int <= 0 )
         {
@@ -1099,8 +1099,8 @@ public class VariableScripts : MonoBehaviour
         StandByOK_bool_2P = true;
         PlayerSettingEnabled_1P = true;
         PlayerSettingEnabled_2P = true;
-        InkAmount_1P_int = 100;
-        InkAmount_2P_int = 100;
+        InkAmount_1P_int = MAXCAPACITY;
+        InkAmount_2P_int = MAXCAPACITY;
         GameTime = GAMETIME;
         CountDownTime = COUNTDOWNTIME;
         Value_1P = 0;
@@ -1110,8 +1110,6 @@ public class VariableScripts : MonoBehaviour
     [PunRPC]
     void Cheering( string playerID )
     {
-        bool tmp = true;
-
         if( GameStart )
         {
             if( playerID == "1P" )
@@ -1121,12 +1119,12 @@ public class VariableScripts : MonoBehaviour
 
                 if( CheeringCounter[0] % THRESHOLD_CHEERING == 0 )
                 {
-                    if( InkLimited_bool == tmp )
+                    if( InkLimited_bool == true )
                     {
                         InkAmount_1P_int += CHEERINGHEALNUM;
                         if( InkAmount_1P_int >= MAXCAPACITY )
                         {
-                            InkAmount_1P_int = 100;
+                            InkAmount_1P_int = MAXCAPACITY;
                         }
                     }
                     else
@@ -1144,12 +1142,12 @@ public class VariableScripts : MonoBehaviour
 
                 if( CheeringCounter[1] % THRESHOLD_CHEERING == 0 )
                 {
-                    if( InkLimited_bool == tmp )
+                    if( InkLimited_bool == true )
                     {
                         InkAmount_2P_int += CHEERINGHEALNUM;
                         if( InkAmount_2P_int >= MAXCAPACITY )
                         {
-                            InkAmount_2P_int = 100;
+                            InkAmount_2P_int = MAXCAPACITY;
                         }
                     }
                     else
@@ -1462,9 +1460,9 @@ public class VariableScripts : MonoBehaviour
             return null;
         }
 
-        int num = color32_bytedata.Length / 4;
-        int loop = num * 4;
-        Color32[] color32s = new Color32[num];
+        int pixelCount = color32_bytedata.Length / 4;
+        int loop = pixelCount * 4;
+        Color32[] color32s = new Color32[pixelCount];
         Debug.Log( "Length" + color32_bytedata.Length );
         Debug.Log( "num" + loop );
         for( int i = 0; i < loop; i += 4 )

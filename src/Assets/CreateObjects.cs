@@ -11,10 +11,10 @@ public class CreateObjects : MonoBehaviour
     void Start()
     {
 		//プレイヤー生成(自分のみ)
-		GameObject myPlayer = Instantiate(playerObject, PLAYERCREATEPOS, Quaternion.identity) as GameObject;
+		GameObject myPlayer = Instantiate(playerObject, PLAYERCREATEPOS, Quaternion.identity);
 
 		//自分のプレイヤーを操作するスクリプト内のPlayerCameraにこのスクリプトがアタッチされているゲームオブジェクトのCameraを渡す
-		myPlayer.GetComponent<PlayerOperation>().PlayerCamera = Camera.main.GetComponent<Camera>();
+		myPlayer.GetComponent<PlayerOperation>().PlayerCamera = Camera.main;
     }
 
     // Update is called once per frame

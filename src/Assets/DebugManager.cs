@@ -68,7 +68,7 @@ public class DebugManager : MonoBehaviour
 	{
 		string voiceFlag_Master = voiceChatManager.VoiceChatStates_F().ToString();
 
-		string voiceFlag_20 = voiceChatManager.VoiceChatStates_S().ToString();
+		string voiceFlag_Second = voiceChatManager.VoiceChatStates_S().ToString();
 
 		debugText.text = "Your Master? : " + PhotonNetwork.isMasterClient.ToString() + 
 							"\nScratchFlag : " + VariableScripts.ScratchFlag.ToString() + 
@@ -91,7 +91,7 @@ public class DebugManager : MonoBehaviour
 							"\nBrushSize_1P : " + VariableScripts.BrushSize_1P.ToString() +
 							"\nBrushSize_2P : " + VariableScripts.BrushSize_2P.ToString() +
 							"\nF_VoiceChat : " + voiceFlag_Master +
-							"\nS_VoiceChat : " + voiceFlag_20 +
+							"\nS_VoiceChat : " + voiceFlag_Second +
 							"\nGoal_F : " + VariableScripts.PlayerGoal_1P.ToString() +
 							"\nGoal_S : " + VariableScripts.PlayerGoal_2P.ToString() +
 							"\nStandBy1P : " +  VariableScripts.StandByOK_bool_1P.ToString() +

@@ -27,11 +27,11 @@ public class DestroyUnknownObjects : MonoBehaviour
 		//現在アクティブになっているシーンを取得する
 		Scene currentScene = SceneManager.GetSceneByBuildIndex(SceneManager.GetActiveScene().buildIndex);
 
-		foreach (GameObject gameObject in currentScene.GetRootGameObjects())
+		foreach (GameObject rootObject in currentScene.GetRootGameObjects())
 		{
-			if(gameObject.name == "New Game Object")
+			if(rootObject.name == "New Game Object")
 			{
-				Destroy(gameObject.gameObject);
+				Destroy(rootObject);
 			}
 		}
 	}

@@ -38,7 +38,7 @@ public class FlashingText : MonoBehaviour
     {
 		time += Time.deltaTime;
 
-		color_alfa = Mathf.Sin(time * PI * speed_flo / 1) + threshold_flo;
+		color_alfa = Mathf.Sin(time * PI * speed_flo) + threshold_flo;
 
 		this_text.color = new Color(1.0f, 1.0f, 1.0f, color_alfa);
     }

@@ -72,7 +72,6 @@ public class VoiceChatInfomation : Photon.MonoBehaviour
 
     void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
     {
-        bool one = true;
 
         if (stream.isWriting)   // 送信
         {
@@ -103,7 +102,7 @@ public class VoiceChatInfomation : Photon.MonoBehaviour
                 {
                     case true:
 
-                        if (activeSwitch == one)
+                        if (activeSwitch == true)
                         {
                             thisAudioSource.volume = VOLUME_MAX;
                             gameSoundManager.VolumeChange(VOLUME_MIN);
@@ -135,7 +134,7 @@ public class VoiceChatInfomation : Photon.MonoBehaviour
 
                     case true:
 
-                        if (activeSwitch == one)
+                        if (activeSwitch == true)
                         {
                             thisAudioSource.volume = VOLUME_MAX;
                             gameSoundManager.VolumeChange(VOLUME_MIN);

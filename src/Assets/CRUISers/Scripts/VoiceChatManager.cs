@@ -61,7 +61,6 @@ public class VoiceChatManager : MonoBehaviour
     /// <returns>TreeならTrue、FalseならFalse</returns>
     public bool VoiceEnabled()
     {
-        bool switchBool = true;
         //playerIDによって切り替わるのではなく、マスタークライアントよっ切り替わる
         bool isMaster = PhotonNetwork.isMasterClient;
 
@@ -69,18 +68,18 @@ public class VoiceChatManager : MonoBehaviour
         {
             case true:
                 //マスタークライアントだった場合
-                if (isMaster == switchBool)
+                if (isMaster == true)
                 {
                     switch (voiceObjectCreated_First)
                     {
                         case true:
 
-                            if (voiceObjectCreated_First == switchBool)
+                            if (voiceObjectCreated_First == true)
                             {
                                 switch (voiceEnabled_First)
                                 {
                                     case true:
-                                        if (voiceEnabled_First == switchBool)
+                                        if (voiceEnabled_First == true)
                                         {
                                             voiceEnabled_First = false;
                                             voiceChatInfomation_First.ChangeEnabled_First(voiceEnabled_First);
@@ -115,12 +114,12 @@ public class VoiceChatManager : MonoBehaviour
                         {
                             case true:
 
-                                if (voiceObjectCreated_Second == switchBool)
+                                if (voiceObjectCreated_Second == true)
                                 {
                                     switch (voiceEnabled_Second)
                                     {
                                         case true:
-                                            if (voiceEnabled_Second == switchBool)
+                                            if (voiceEnabled_Second == true)
                                             {
                                                 voiceEnabled_Second = false;
                                                 voiceChatInfomation_Second.ChangeEnabled_Second(voiceEnabled_Second);

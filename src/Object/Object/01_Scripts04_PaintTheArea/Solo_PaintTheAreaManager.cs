@@ -304,8 +304,7 @@ public class Solo_PaintTheAreaManager : MonoBehaviour {
     //毎フレームインク回復のスイッチを監視し、変更した時点で切り替える処理
     public void InkLimited_Update(bool b){
         //オンのとき
-        bool isOnline = true;
-        if(b && b == isOnline) {
+        if(b) {
 
             foreach (GameObject I in healEffectObj_arr)
             {

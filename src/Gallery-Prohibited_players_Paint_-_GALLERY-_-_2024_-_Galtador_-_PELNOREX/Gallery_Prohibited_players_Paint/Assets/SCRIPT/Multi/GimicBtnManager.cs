@@ -30,10 +30,8 @@ public class GimicBtnManager : MonoBehaviour
     private void Initialization()
     {
         bool[] onOff_Arr = { false, true };
-        bool changeFlag;
-        foreach (bool flag in onOff_Arr)
+        foreach (bool changeFlag in onOff_Arr) //trueの場合に青い枠表示、falseの場合灰色の枠表示
         {
-            changeFlag = flag; //trueの場合に青い枠表示、falseの場合灰色の枠表示
 
 
             //ITEMボタン

@@ -1,4 +1,4 @@
-// Stand-in for Easy Save / Save Game Free (BayatGames.SaveGameFree): reads a value saved under a name
+// Stand-in for Bayat Games' Save Game Free (BayatGames.SaveGameFree): reads a value saved under a name
 // as JSON from the game's data folder, else gives the default. Not the real product.
 using System.IO;
 using System.Text.Json;

@@ -238,6 +238,10 @@ public class OptionTests
         s.Run(1f);
         Assert.Equal(new[] { Color.white, Color.white, first, Color.white, Color.white }, images.Take(5).Select(i => i.color));
         Assert.Equal(second, images[5].color);
+        // a size image switches all five images of the row, 2L and 3L too
+        s.Get<Button[]>("brushSizeBtn_arr")[4].onClick.Invoke();
+        s.Get<BrushSizeOptionBtn>("BrushSizeBtns").BtnImageChange(images[3]);
+        Assert.Equal(Color.white, images[4].color);
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 	[SerializeField]
 	private AudioSource selectSE;
 
-	private const int BTNNUM = 3;
+	private const int BTNNUM = 5;
 
 	private const float BRUSHSIZE_S = 0.50f;
 
@@ -94,7 +94,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BRUSHSIZE_S, isMaster);
+				BtnImageChange(BRUSHSIZE_S, true);
 
 				break;
 
@@ -102,7 +102,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_M);
 
-				BtnImageChange(BRUSHSIZE_M, isMaster);
+				BtnImageChange(BRUSHSIZE_M, true);
 
 				break;
 
@@ -110,7 +110,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_L);
 
-				BtnImageChange(BRUSHSIZE_L, isMaster);
+				BtnImageChange(BRUSHSIZE_L, true);
 
 				break;
 
@@ -118,7 +118,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_2L);
 
-				BtnImageChange(BRUSHSIZE_2L, isMaster);
+				BtnImageChange(BRUSHSIZE_2L, true);
 
 				break;
 			
@@ -126,7 +126,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_3L);
 
-				BtnImageChange(BRUSHSIZE_3L, isMaster);
+				BtnImageChange(BRUSHSIZE_3L, true);
 
 				break;
 		}
@@ -137,7 +137,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BRUSHSIZE_S, !isMaster);
+				BtnImageChange(BRUSHSIZE_S, false);
 
 				break;
 
@@ -145,7 +145,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_M);
 
-				BtnImageChange(BRUSHSIZE_M, !isMaster);
+				BtnImageChange(BRUSHSIZE_M, false);
 
 				break;
 
@@ -153,7 +153,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_L);
 
-				BtnImageChange(BRUSHSIZE_L, !isMaster);
+				BtnImageChange(BRUSHSIZE_L, false);
 
 				break;
 
@@ -161,7 +161,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_2L);
 
-				BtnImageChange(BRUSHSIZE_2L, !isMaster);
+				BtnImageChange(BRUSHSIZE_2L, false);
 
 				break;
 			
@@ -169,7 +169,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_3L);
 
-				BtnImageChange(BRUSHSIZE_3L, !isMaster);
+				BtnImageChange(BRUSHSIZE_3L, false);
 
 				break;
 		}
@@ -191,7 +191,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_S);
 
-					BtnImageChange(BRUSHSIZE_S, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_S, true);
 
 					break;
 
@@ -199,7 +199,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_M);
 
-					BtnImageChange(BRUSHSIZE_M, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_M, true);
 
 					break;
 
@@ -207,7 +207,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_L);
 
-					BtnImageChange(BRUSHSIZE_L, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_L, true);
 
 					break;
 
@@ -215,7 +215,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_2L);
 
-					BtnImageChange(BRUSHSIZE_2L, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_2L, true);
 
 					break;
 			
@@ -223,7 +223,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_3L);
 
-					BtnImageChange(BRUSHSIZE_3L, PhotonNetwork.isMasterClient);
+					BtnImageChange(BRUSHSIZE_3L, true);
 
 					break;
 			}
@@ -790,7 +790,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BRUSHSIZE_S, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_S, true);
 
 				break;
 
@@ -798,7 +798,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_M);
 
-				BtnImageChange(BRUSHSIZE_M, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_M, true);
 
 				break;
 
@@ -806,7 +806,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_L);
 
-				BtnImageChange(BRUSHSIZE_L, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_L, true);
 
 				break;
 
@@ -814,7 +814,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_2L);
 
-				BtnImageChange(BRUSHSIZE_2L, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_2L, true);
 
 				break;
 			
@@ -822,7 +822,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_3L);
 
-				BtnImageChange(BRUSHSIZE_3L, PhotonNetwork.isMasterClient);
+				BtnImageChange(BRUSHSIZE_3L, true);
 
 				break;
 		}

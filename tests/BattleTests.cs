@@ -286,10 +286,10 @@ public class BattleTests
             s.Click("OKBtn");
             s.FromOther("RPC_SetPlayer_StatesSecond", true);
         }));
-        int step = 0;   // the master's gaze moves 10 px a frame for 10 frames
-        s.Run(1f, () => Input.mousePosition = new Vector3(10f * step++, 0f));
+        int step = 0;   // the master's gaze moves slowly, 0.75 px a frame for 10 frames
+        s.Run(1f, () => Input.mousePosition = new Vector3(0.75f * step++, 0f));
         Assert.True(s.RunUntil(() => s.Text("totalDistanceText").text != "", 80f, () => Stage.Painted(42f, 31f)));
-        Assert.Equal("Gaze Distance\n90[px]", s.Text("totalDistanceText").text);
+        Assert.Equal("Gaze Distance\n6[px]", s.Text("totalDistanceText").text);
     }
 
     [Fact]

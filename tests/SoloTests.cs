@@ -14,8 +14,8 @@ public class SoloTests
         Assert.True(s.Get<Canvas>("standByCanvas").enabled);
         Play.ToStart(s);
         Assert.Equal("Start!", s.Text("countdownText").text);
-        float t0 = Time.time;   // the player's gaze moves 100 px along x
-        s.Run(1f, () => Input.mousePosition = new Vector3((Time.time - t0 + 0.1f) * 100f, 0f));
+        int step = 0;   // the player's gaze moves slowly, 0.75 px a frame for 10 frames
+        s.Run(1f, () => Input.mousePosition = new Vector3(0.75f * step++, 0f));
         Play.ToResult(s, 42f, 31f);
 
         Assert.Equal("YOU WIN!", s.Text("countdownText").text);
@@ -25,7 +25,7 @@ public class SoloTests
         Assert.Equal("- Painter -", s.Text("resultMineText_1P").text);
         Assert.Equal("- CPU -", s.Text("resultMineText_2P").text);
         Assert.Equal(42f, s.Get<Slider>("resultSliderObject_1P").value, 3);
-        Assert.Equal("Gaze Distance\n100[px]", s.Text("totalDistanceText").text);
+        Assert.Equal("Gaze Distance\n6[px]", s.Text("totalDistanceText").text);
         Assert.True(s.Get<GameObject>("titleBtn").activeSelf && s.Get<GameObject>("exitBtn").activeSelf);
         Assert.True(s.Get<GameObject>("winObject").activeSelf);
         Assert.True(s.Get<GameObject>("reflectionObject").activeSelf);

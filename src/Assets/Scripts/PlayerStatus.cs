@@ -219,24 +219,24 @@ public class PlayerStatus : Photon.MonoBehaviour
     /// </summary>
     private void CalcGazeDistance()
     {
-        int dist = 0;
+        float dist = 0;
         for (int i = 0; i < gazePosX_list.Count-1; i++)
         {
-            dist += (int)Mathf.Sqrt(Mathf.Pow(gazePosX_list[i + 1] - gazePosX_list[i], 2) + Mathf.Pow(gazePosY_list[i + 1] - gazePosY_list[i], 2));
+            dist += Mathf.Sqrt(Mathf.Pow(gazePosX_list[i + 1] - gazePosX_list[i], 2) + Mathf.Pow(gazePosY_list[i + 1] - gazePosY_list[i], 2));
         }
 
         switch (sceneNum)
         {
             case 1:
-                timeManager.GetTotalDistsance(dist);
+                timeManager.GetTotalDistsance((int)dist);
                 break;
 
             case 2:
-                timeManager_NotPaintTheAreaMode.GetTotalDistsance(dist);
+                timeManager_NotPaintTheAreaMode.GetTotalDistsance((int)dist);
                 break;
 
             case 3:
-                timeManager_NotPaintTheAreaMode.GetTotalDistsance(dist);
+                timeManager_NotPaintTheAreaMode.GetTotalDistsance((int)dist);
                 break;
         }
     }

@@ -248,11 +248,11 @@ public class Solo_PlayerStatus : Photon.MonoBehaviour
 
     void CalcGazeDistance()
     {
-        int distance = 0;
+        float distance = 0;
 
         for (int i = 0; i < gazePosX_list.Count-1; i++)
         {
-            distance += (int)Mathf.Sqrt(Mathf.Pow(gazePosX_list[i+1] - gazePosX_list[i], 2) +  Mathf.Pow(gazePosY_list[i+1] - gazePosY_list[i], 2));
+            distance += Mathf.Sqrt(Mathf.Pow(gazePosX_list[i+1] - gazePosX_list[i], 2) +  Mathf.Pow(gazePosY_list[i+1] - gazePosY_list[i], 2));
         }
 
         switch (sceneNum)     //ソロプレイの場合のみ距離を渡す
@@ -264,7 +264,7 @@ public class Solo_PlayerStatus : Photon.MonoBehaviour
             case 3:     //カーリングの場合
                 break; 
             case 4:     //ソロプレイの場合
-                solo_TimeManager.GetTotalDistsance(distance);
+                solo_TimeManager.GetTotalDistsance((int)distance);
                 break; 
         }
     }

@@ -199,6 +199,16 @@ public class ModeTests
         s.Frame();
         Assert.True(PhotonNetwork.isMasterClient);
 
+        // a watcher resets once for the master's retry, though the master's flag keeps coming until the answer arrives
+        s = Start(3, Role.Gallery);
+        var managerView = s.Scripts.GetComponents<PhotonView>().First(v => v.ObservedComponents.Contains(s.Script<PaintShapeManager>()));
+        for (int i = 0; i < 3; i++) { PhotonServer.ReceiveStream(managerView, s.Master, true); s.Frame(); }
+        Assert.Single(PhotonServer.Sent, r => r.Method == "FinishGalleryReset");
+        PhotonServer.ReceiveStream(managerView, s.Master, false);   // the answer arrived; the next retry resets again
+        PhotonServer.ReceiveStream(managerView, s.Master, true);
+        s.Frame();
+        Assert.Equal(2, PhotonServer.Sent.Count(r => r.Method == "FinishGalleryReset"));
+
         // a watcher leaves the room's names to the player who stays: it sends the room nothing
         s = Start(3, Role.Gallery);
         var echoes = s.Scripts.AddComponent<RoomEchoes>();

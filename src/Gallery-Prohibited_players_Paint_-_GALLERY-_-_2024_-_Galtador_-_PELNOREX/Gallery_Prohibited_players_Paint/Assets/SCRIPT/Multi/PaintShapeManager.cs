@@ -49,6 +49,7 @@ public class PaintShapeManager : MonoBehaviour
 
     private int myPlayerNum; //プレイヤーキューブの番号
     private bool galleryResetFlag_bool;
+    private bool galleryResetReceived_bool; //マスターから最後に受け取ったリセットのフラグ
     private List<PlayerStatus> PlayerStatus; //すべてのプレイヤーのステータスを取得
 
     private EventSystem eventSystem;
@@ -437,8 +438,10 @@ public class PaintShapeManager : MonoBehaviour
         }
         else
         {
-            //データを受け取る
-            galleryResetFlag_bool = (bool)stream.ReceiveNext();
+            //データを受け取る(マスターの値が変わったときだけ反映し、リセット後に届いた同じtrueで再びリセットしない)
+            bool received = (bool)stream.ReceiveNext();
+            if (received != galleryResetReceived_bool) galleryResetFlag_bool = received;
+            galleryResetReceived_bool = received;
         }
     }
 

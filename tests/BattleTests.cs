@@ -269,6 +269,8 @@ public class BattleTests
         s.Frame();
         Assert.True(VariableScripts.Retry_1P);
         Assert.DoesNotContain(PhotonServer.Sent, r => r.Method == "RPCFunc");
+        for (int i = 0; i < 2; i++) { PhotonServer.ReceiveStream(managerView, s.Master, true); s.Frame(); }   // until its answer arrives
+        Assert.Single(PhotonServer.Sent, r => r.Method == "FinishGalleryReset");
     }
 
     [Fact]

@@ -150,6 +150,10 @@ public class MainBattleSceneManager : MonoBehaviour
 	 */
 	private bool galleryResetFlag_bool;
 	/**
+	 * マスターから最後に受け取ったリセットのフラグ
+	 */
+	private bool galleryResetReceived_bool;
+	/**
 	 * @brief プレイヤーキューブの中身を格納
 	 */
 	private List<PlayerStatus> PlayerStatus;
@@ -622,7 +626,10 @@ public class MainBattleSceneManager : MonoBehaviour
 		}
 		else
 		{
-			galleryResetFlag_bool = (bool)stream.ReceiveNext();
+			//マスターの値が変わったときだけ反映し、リセット後に届いた同じtrueで再びリセットしない
+			bool received = (bool)stream.ReceiveNext();
+			if (received != galleryResetReceived_bool) galleryResetFlag_bool = received;
+			galleryResetReceived_bool = received;
 		}
 	}
 

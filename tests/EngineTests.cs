@@ -66,7 +66,7 @@ public class SmallScriptTests
         s.Frame();
         Assert.True(canvas.enabled);
         Assert.StartsWith("Your Master? : True\nScratchFlag : False", s.Text("debugText").text);
-        Assert.Contains("PlayingBGM : waitingBGM", s.Text("debugText").text);
+        Assert.Contains("\nPlayingBGM : waitingBGM\n", s.Text("debugText").text);
         Input.Press(KeyCode.D);
         s.Frame();
         Input.Hold(KeyCode.LeftControl, false);
@@ -85,8 +85,9 @@ public class SmallScriptTests
         new GameObject();
         s.Frame();
         s.Frame();
-        // RePaintItemCreater leaves one behind at Start; the next player to join clears it
-        Assert.Single(SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "New Game Object");
+        // cleared at Start, and RePaintItemCreater leaves none behind; one made later goes when the next player joins
+        Assert.DoesNotContain(SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "New Game Object");
+        new GameObject();
         s.GuestJoins();
         s.Frame();
         Assert.DoesNotContain(SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "New Game Object");
@@ -94,6 +95,12 @@ public class SmallScriptTests
         var own = SceneManager.GetActiveScene().GetRootGameObjects().First(g => g.name == "PlayerCube(Clone)");
         Assert.Same(Camera.main, own.GetComponent<PlayerOperation>().PlayerCamera);
         Assert.Equal(new Vector3(0f, 0.25f, 0f), own.transform.position);
+
+        // the spark effect leaves no empty object behind
+        s = Play.Solo();
+        s.Script<VariableScripts>().MakeEffect(Vector3.zero);
+        s.Frame();
+        Assert.DoesNotContain(SceneManager.GetActiveScene().GetRootGameObjects(), g => g.name == "New Game Object");
     }
 
     [Fact]

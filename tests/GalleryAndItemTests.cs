@@ -112,6 +112,11 @@ public class InkAndImageTests
         Assert.Same(sprite, chara.sprite);
         Assert.Equal(new Vector3(3f, 3f, 3f), chara.transform.localScale);
         Assert.Null(Stage.CubeOf(2).transform.Find("Canvas/CharaImage").GetComponent<Image>().sprite);
+        // a refresh (another client's scene start, say) replaces the sprite and frees the one it made before
+        s.FromOther("PlayerImagechange");
+        s.Frame();
+        Assert.Same(VariableScripts.firstPlayerSprite, chara.sprite);
+        Assert.True(sprite == null && sprite.texture == null);
         Play.Fresh();
     }
 
@@ -242,6 +247,13 @@ public class RePaintItemTests
         Assert.True(s.RunUntil(() => VariableScripts.GameFinish, 40f));
         s.Frame();
         Assert.Equal(0, Items());
+
+        // the master alone removes them: the guest's copy sends nothing while it waits for the removal
+        Play.Fresh();
+        s = Scenes.Battle(Role.Guest, repaint: true);
+        PhotonServer.RemoteInstantiate("RePaintObject", s.Master, Vector3.zero);
+        s.Run(0.3f);
+        Assert.DoesNotContain(PhotonServer.Sent, r => r.Method == "DestroyFlag");
         Play.Fresh();
     }
 

@@ -96,7 +96,7 @@ public class DebugManager : MonoBehaviour
 							"\nGoal_S : " + VariableScripts.PlayerGoal_2P.ToString() +
 							"\nStandBy1P : " +  VariableScripts.StandByOK_bool_1P.ToString() +
 							"\nStandBy2P : " +  VariableScripts.StandByOK_bool_2P.ToString() +
-							"PlayingBGM : " + BGM.clip.name.ToString() +
+							"\nPlayingBGM : " + BGM.clip.name.ToString() +
 							"\nInk_1P : " + VariableScripts.InkAmount_1P_int.ToString() +
 							"\nInk_2P : " + VariableScripts.InkAmount_2P_int.ToString() +
 							"\nRePaintEnabled : " + VariableScripts.RePaintObjCreateEnabled_bool.ToString() +

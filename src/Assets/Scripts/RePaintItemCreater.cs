@@ -15,7 +15,7 @@ public class RePaintItemCreater : MonoBehaviour
     void Start()
     {
         time = 0;
-        prefab_rePaintObj_obj = new GameObject();
+        prefab_rePaintObj_obj = null;
         create_bool = false;
     }
 

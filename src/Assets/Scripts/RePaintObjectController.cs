@@ -18,7 +18,10 @@ public class RePaintObjectController : MonoBehaviour
         {
             if (PhotonNetwork.connected)
             {
-                GetComponent<PhotonView>().RPC("DestroyFlag",PhotonTargets.MasterClient);
+                if (PhotonNetwork.isMasterClient)
+                {
+                    GetComponent<PhotonView>().RPC("DestroyFlag",PhotonTargets.MasterClient);
+                }
             }
             else
             {

@@ -1070,7 +1070,7 @@ public class VariableScripts : MonoBehaviour
     [PunRPC]
     public void MakeEffect( Vector3 pos )
     {
-        GameObject tmpObj = new GameObject();
+        GameObject tmpObj;
 
         if( PhotonNetwork.connected )
         {
@@ -1371,6 +1371,12 @@ public class VariableScripts : MonoBehaviour
         {
             int[] data_state1 = (int[])roomProperties[PLAYER_IMAGE_STATE_1P];
             float data_size1 = (float)roomProperties[PLAYER_IMAGE_SIZE_1P];
+            //前回作った画像を新しい画像に置き換える前に破棄する
+            if( firstPlayerSprite != null )
+            {
+                Destroy( firstPlayerSprite.texture );
+                Destroy( firstPlayerSprite );
+            }
             firstPlayerSprite = ( data_state1 != null && data_state1.Length >= 2 ) ? ByteArrayToSprite( data1, data_state1[0], data_state1[1] ) : null;
             firstPlayerSize = data_size1;
         }
@@ -1385,6 +1391,12 @@ public class VariableScripts : MonoBehaviour
         {
             int[] data_state2 = (int[])roomProperties[PLAYER_IMAGE_STATE_2P];
             float data_size2 = (float)roomProperties[PLAYER_IMAGE_SIZE_2P];
+            //前回作った画像を新しい画像に置き換える前に破棄する
+            if( secondPlayerSprite != null )
+            {
+                Destroy( secondPlayerSprite.texture );
+                Destroy( secondPlayerSprite );
+            }
             secondPlayerSprite = ( data_state2 != null && data_state2.Length >= 2 ) ? ByteArrayToSprite( data2, data_state2[0], data_state2[1] ) : null;
             secondPlayerSize = data_size2;
         }

@@ -191,7 +191,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_S);
 
-					BtnImageChange(BRUSHSIZE_S, true);
+					BtnImageChange(BRUSHSIZE_S, PhotonNetwork.isMasterClient);
 
 					break;
 
@@ -199,7 +199,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_M);
 
-					BtnImageChange(BRUSHSIZE_M, true);
+					BtnImageChange(BRUSHSIZE_M, PhotonNetwork.isMasterClient);
 
 					break;
 
@@ -207,7 +207,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_L);
 
-					BtnImageChange(BRUSHSIZE_L, true);
+					BtnImageChange(BRUSHSIZE_L, PhotonNetwork.isMasterClient);
 
 					break;
 
@@ -215,7 +215,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_2L);
 
-					BtnImageChange(BRUSHSIZE_2L, true);
+					BtnImageChange(BRUSHSIZE_2L, PhotonNetwork.isMasterClient);
 
 					break;
 			
@@ -223,7 +223,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 					BtnImageChange(BrushSizeImage_3L);
 
-					BtnImageChange(BRUSHSIZE_3L, true);
+					BtnImageChange(BRUSHSIZE_3L, PhotonNetwork.isMasterClient);
 
 					break;
 			}
@@ -790,7 +790,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_S);
 
-				BtnImageChange(BRUSHSIZE_S, true);
+				BtnImageChange(BRUSHSIZE_S, PhotonNetwork.isMasterClient);
 
 				break;
 
@@ -798,7 +798,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_M);
 
-				BtnImageChange(BRUSHSIZE_M, true);
+				BtnImageChange(BRUSHSIZE_M, PhotonNetwork.isMasterClient);
 
 				break;
 
@@ -806,7 +806,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_L);
 
-				BtnImageChange(BRUSHSIZE_L, true);
+				BtnImageChange(BRUSHSIZE_L, PhotonNetwork.isMasterClient);
 
 				break;
 
@@ -814,7 +814,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_2L);
 
-				BtnImageChange(BRUSHSIZE_2L, true);
+				BtnImageChange(BRUSHSIZE_2L, PhotonNetwork.isMasterClient);
 
 				break;
 			
@@ -822,7 +822,7 @@ public class BrushSizeOptionBtn : MonoBehaviour
 
 				BtnImageChange(BrushSizeImage_3L);
 
-				BtnImageChange(BRUSHSIZE_3L, true);
+				BtnImageChange(BRUSHSIZE_3L, PhotonNetwork.isMasterClient);
 
 				break;
 		}
